@@ -120,4 +120,30 @@ namespace SeldaLor
             Timestamp = DateTime.Now;
         }
     }
+
+    public class LogEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+
+        public LogEventArgs(string message)
+        {
+            Message = message;
+        }
+    }
+
+    public class InstallEventArgs : EventArgs
+    {
+        public string TargetID { get; set; }
+
+        /// <summary>
+        /// True when the installer ran and exited with code 0.
+        /// </summary>
+        public bool Result { get; set; }
+
+        public InstallEventArgs(string targetId, bool result)
+        {
+            TargetID = targetId;
+            Result = result;
+        }
+    }
 }

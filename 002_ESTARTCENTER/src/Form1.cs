@@ -7,7 +7,7 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using System.ComponentModel;
 using System.Collections.Generic;
-using ECNotifier;
+using SeldaLor;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;
 using System.Security.Cryptography;
@@ -416,7 +416,7 @@ namespace E_START_CENTER
         /// <summary>
         /// 設定ページの表示
         /// </summary>
-        private void ShowSettingsPage()
+        internal void ShowSettingsPage()
         {
             var tabPage = new TabPage("設定");
             var settingsPanel = CreateSettingsPanel();
@@ -474,8 +474,8 @@ namespace E_START_CENTER
 
             // 現在の設定を反映
             int currentAutoUpdateSetting = RegistryHelper.GetIntValue(
-                ECNotifier.Constants.REG_KEY_OPTION,
-                ECNotifier.Constants.REG_VAL_OPTION_AUTOUPDATE,
+                SeldaLor.Constants.REG_KEY_OPTION,
+                SeldaLor.Constants.REG_VAL_OPTION_AUTOUPDATE,
                 0);
 
             // 0 = automatic, 1 = notify only, 2 = no check. The default 0 applies when the value
@@ -528,8 +528,8 @@ namespace E_START_CENTER
 
             // 現在の設定を反映（レジストリから読み取り）
             int currentRecommendSetting = RegistryHelper.GetIntValue(
-                ECNotifier.Constants.REG_KEY_OPTION,
-                ECNotifier.Constants.REG_VAL_OPTION_RECOMMEND,
+                SeldaLor.Constants.REG_KEY_OPTION,
+                SeldaLor.Constants.REG_VAL_OPTION_RECOMMEND,
                 0);
             
             // 0 means notices are on. Any other stored value shows as off.
@@ -563,8 +563,8 @@ namespace E_START_CENTER
             {
                 int value = (int)radio.Tag;
                 RegistryHelper.SetValueHKCU(
-                    ECNotifier.Constants.REG_KEY_OPTION,
-                    ECNotifier.Constants.REG_VAL_OPTION_AUTOUPDATE,
+                    SeldaLor.Constants.REG_KEY_OPTION,
+                    SeldaLor.Constants.REG_VAL_OPTION_AUTOUPDATE,
                     value);
             }
         }
@@ -578,8 +578,8 @@ namespace E_START_CENTER
             {
                 int value = (int)radio.Tag;
                 RegistryHelper.SetValueHKCU(
-                    ECNotifier.Constants.REG_KEY_OPTION,
-                    ECNotifier.Constants.REG_VAL_OPTION_RECOMMEND,
+                    SeldaLor.Constants.REG_KEY_OPTION,
+                    SeldaLor.Constants.REG_VAL_OPTION_RECOMMEND,
                     value);
             }
         }
@@ -629,7 +629,7 @@ namespace E_START_CENTER
         /// <summary>
         /// ECCoreログイベント処理
         /// </summary>
-        private void OnLogEvent(object sender, ECNotifier.LogEventArgs e)
+        private void OnLogEvent(object sender, SeldaLor.LogEventArgs e)
         {
         }
         
@@ -643,14 +643,14 @@ namespace E_START_CENTER
         /// <summary>
         /// ターゲット更新イベント処理
         /// </summary>
-        private void OnTargetUpdated(object sender, ECNotifier.UpdateEventArgs e)
+        private void OnTargetUpdated(object sender, SeldaLor.UpdateEventArgs e)
         {
         }
         
         /// <summary>
         /// インストールイベント処理
         /// </summary>
-        private void OnInstallEvent(object sender, ECNotifier.InstallEventArgs e)
+        private void OnInstallEvent(object sender, SeldaLor.InstallEventArgs e)
         {
 
         }

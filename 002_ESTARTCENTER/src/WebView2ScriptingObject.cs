@@ -473,6 +473,7 @@ namespace E_START_CENTER
             {
                 _mainForm?.Invoke((Action)(() =>
                 {
+                    _mainForm.ShowSettingsPage();
                 }));
                 return 0;
             }
