@@ -449,6 +449,7 @@ namespace E_START_CENTER
         {
             try
             {
+                e.Handled = true;
                 if (!string.IsNullOrEmpty(e.Uri) &&
                     Uri.TryCreate(e.Uri, UriKind.Absolute, out Uri uri) &&
                     (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
@@ -456,8 +457,6 @@ namespace E_START_CENTER
                     // デフォルトブラウザで開く
                     Process.Start(uri.AbsoluteUri);
                 }
-                
-                e.Handled = true;
             }
             catch (System.Exception)
             {

@@ -390,11 +390,11 @@ namespace E_START_CENTER
                 {
                     // Navigation inside the WebView is always cancelled here, including for
                     // schemes that are not opened in the browser.
+                    e.Cancel = true;
                     if (IsWebUrl(e.Url))
                     {
                         System.Diagnostics.Process.Start(e.Url);
                     }
-                    e.Cancel = true;
                 }
             }
             catch (Exception ex)

@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using E_START_CENTER;
+using Microsoft.Web.WebView2.Core;
+using Microsoft.Web.WebView2.WinForms;
+using SeldaLor;
+using Xunit;
+
+namespace Tests
+{
+    public class EStartCenterTests
+    {
+        public EStartCenterTests()
+        {
+            TestSupport.Reset();
+        }
+
+        /// <summary>
+        /// Program.Main と同じく引数を解析して Form1 を作る
+        /// </summary>
+        private static Form1 CreateForm(params string[] args)
+        {
+            var commandLineParser = new CommandLineParser();
+            commandLineParser.Parse(args);
+            return new Form1(commandLineParser);
+        }
+
+        private static CloseableTabControl Tabs(Form1 form)
+        {
+            return form.Controls.OfType<CloseableTabControl>().Single();
+        }
+
+        private static CoreWebView2 CoreOf(TabPage tab)
+        {
+            var view = tab.Controls.OfType<ExtendedWebView2>().Single();
+            return ((WebView2)TestSupport.GetField(view, "_webView")).CoreWebView2;
+        }
+
+        private static WebView2ScriptingObject External(Form1 form)
+        {
+            return (WebView2ScriptingObject)CoreOf(Tabs(form).TabPages[0]).GetHostObject("external");
+        }
+
+        [Fact]
+        public void NoArguments_OpensOneHomeTabWithItsHeaderCollapsed()
+        {
+            using (Form1 form = CreateForm())
+            {
+                TabPage tab = Tabs(form).TabPages.Cast<TabPage>().Single();
+                Assert.Equal(E_START_CENTER.Constants.TAB_URL_HOME, tab.Tag);
+                Assert.Equal(1, Tabs(form).ItemSize.Height);
+            }
+        }
+
+        [Theory]
+        [InlineData("home://juc/main/home.html", "http://download.example/juc/main/home.html", "ホーム")]
+        [InlineData("reclist://juc/main/reclist.html", "http://download.example/juc/main/reclist.html", "おすすめ")]
+        [InlineData("http://download.example/juc/main/other.html", "http://download.example/juc/main/other.html", "指定ページ")]
+        [InlineData("http://outside.example/page.html", "http://download.example/juc/main/home.html", "E START CENTER")]
+        public void ShowPage_OpensThatPage_OrHomeForAnOutsideUrl(string page, string url, string title)
+        {
+            using (Form1 form = CreateForm("-sp", page))
+            {
+                TabPage tab = Tabs(form).TabPages.Cast<TabPage>().Single();
+                Assert.Equal(url, tab.Tag);
+                Assert.Equal(title, tab.Text);
+            }
+        }
+
+        [Fact]
+        public void SamePageTwice_KeepsOneTab()
+        {
+            using (Form1 form = CreateForm())
+            {
+                MethodInfo showWebPage = typeof(Form1).GetMethod("ShowWebPage", BindingFlags.NonPublic | BindingFlags.Instance);
+                showWebPage.Invoke(form, new object[] { "http://download.example/juc/main/reclist.html", "おすすめ" });
+                showWebPage.Invoke(form, new object[] { "http://download.example/juc/main/reclist.html", "おすすめ" });
+                Assert.Equal(2, Tabs(form).TabCount);
+                Assert.Equal("おすすめ", Tabs(form).SelectedTab.Text);
+            }
+        }
+
+        [Fact]
+        public void NavigationGuard_KeepsTheDomainAndFiles_AndCancelsOtherDomains()
+        {
+            using (Form1 form = CreateForm())
+            {
+                CoreWebView2 core = CoreOf(Tabs(form).TabPages[0]);
+                var cancelled = new Dictionary<string, bool>();
+                core.NavigationStarting += (sender, e) => cancelled[e.Uri] = e.Cancel;
+
+                foreach (string url in new[] { "http://download.example/a.html", "http://www.download.example/", "file:///tmp/a.html", "http://other.example/" })
+                {
+                    core.Navigate(url);
+                }
+
+                Assert.False(cancelled["http://download.example/a.html"]);
+                Assert.False(cancelled["http://www.download.example/"]);
+                Assert.False(cancelled["file:///tmp/a.html"]);
+                Assert.True(cancelled["http://other.example/"]);
+                Assert.True(core.OpenWindow("http://other.example/"));
+            }
+        }
+
+        [Fact]
+        public void ScriptObject_AnswersAndInstallsFromTheControlFile()
+        {
+            TestSupport.UseControlFile(TestSupport.SampleControlXml(TestSupport.SetupExeUrl));
+            using (Form1 form = CreateForm())
+            {
+                var external = External(form);
+
+                Assert.False(external.IsInstalled("SampleApp"));
+                Assert.True(external.CanRecommend("SampleApp"));
+                Assert.True(external.CanInstall("SampleApp"));
+                Assert.False(external.CanInstall("NoSuchApp"));
+                Assert.True(external.Install("SampleApp"));
+                Assert.True(external.IsInstalled("SampleApp"));
+                Assert.False(external.CanUpdate("SampleApp"));
+
+                System.IO.File.Delete(System.IO.Path.Combine(TestSupport.SampleAppFolder, "2.0.txt"));
+                Assert.True(external.CanUpdate("SampleApp"));
+                Assert.True(external.Update("SampleApp"));
+                Assert.False(external.CanUpdate("SampleApp"));
+            }
+        }
+
+        [Fact]
+        public void ExecuteProcedure_RunsProcedures1To4_AndAnUnknownIdFails()
+        {
+            TestSupport.UseControlFile(TestSupport.SampleControlXml(TestSupport.SetupExeUrl));
+            using (Form1 form = CreateForm())
+            {
+                var external = External(form);
+
+                Assert.Equal(-1, external.ExecuteProcedure(2, "SampleApp")); // 未インストール
+                Assert.Equal(0, external.ExecuteProcedure(1, "SampleApp"));
+                Assert.True(TestSupport.SampleAppFileExists("app.txt"));
+                Assert.Equal(-1, external.ExecuteProcedure(3, "ftp://download.example/"));
+                Assert.Equal(0, external.ExecuteProcedure(4, null));
+                Assert.Equal("設定", Tabs(form).SelectedTab.Text);
+                Assert.Equal(-1, external.ExecuteProcedure(5, null));
+            }
+        }
+
+        [Fact]
+        public void SettingsPage_ShowsTheStoredOptions_AndItsRadiosWriteThem()
+        {
+            RegistryHelper.SetValueHKCU(SeldaLor.Constants.REG_KEY_OPTION, SeldaLor.Constants.REG_VAL_OPTION_AUTOUPDATE, 1);
+            using (Form1 form = CreateForm())
+            {
+                External(form).ExecuteProcedure(4, null);
+                List<RadioButton> radios = Tabs(form).SelectedTab.Controls[0].Controls.OfType<GroupBox>()
+                    .SelectMany(group => group.Controls.OfType<RadioButton>()).ToList();
+                Assert.Equal(new[] { "通知のみ行う", "推奨ソフトウェアの通知を受け取る" }, radios.Where(radio => radio.Checked).Select(radio => radio.Text));
+
+                radios.Single(radio => radio.Text == "更新を確認しない").Checked = true;
+                radios.Single(radio => radio.Text == "推奨ソフトウェアの通知を受け取らない").Checked = true;
+                Assert.Equal(2, RegistryHelper.GetIntValue(SeldaLor.Constants.REG_KEY_OPTION, SeldaLor.Constants.REG_VAL_OPTION_AUTOUPDATE, -1));
+                Assert.Equal(1, RegistryHelper.GetIntValue(SeldaLor.Constants.REG_KEY_OPTION, SeldaLor.Constants.REG_VAL_OPTION_RECOMMEND, -1));
+            }
+        }
+
+        [Fact]
+        public void SoftwareListPage_ListsTheControlFilesTargets()
+        {
+            TestSupport.UseControlFile(TestSupport.SampleControlXml());
+            TestSupport.CreateSampleAppFile("app.txt");
+            using (Form1 form = CreateForm())
+            {
+                form.ShowSoftwareListPage();
+                form.ShowSoftwareListPage();
+                Assert.Equal(2, Tabs(form).TabCount);
+                var list = (ListView)Tabs(form).SelectedTab.Controls.OfType<SoftwareListView>().Single().Controls[0];
+                ListViewItem item = list.Items.Cast<ListViewItem>().Single();
+                Assert.Equal(new[] { "サンプルアプリ", "2.0", "更新あり" }, item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(subItem => subItem.Text));
+            }
+        }
+
+        [Fact]
+        public void CloseableTabControl_ClosesTheSelectedTab_UnlessTabClosingCancels()
+        {
+            using (var tabs = new CloseableTabControl())
+            {
+                tabs.TabPages.Add(new TabPage("1"));
+                tabs.TabPages.Add(new TabPage("2"));
+                bool cancel = true;
+                tabs.TabClosing += (sender, e) => e.Cancel = cancel;
+                typeof(CloseableTabControl).GetField("_closeButtonRect", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(tabs, new System.Drawing.Rectangle(0, 0, 16, 16));
+                MethodInfo onMouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+                var click = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+
+                onMouseDown.Invoke(tabs, new object[] { click });
+                Assert.Equal(2, tabs.TabCount);
+                cancel = false;
+                onMouseDown.Invoke(tabs, new object[] { click });
+                Assert.Equal(1, tabs.TabCount);
+            }
+        }
+    }
+}
