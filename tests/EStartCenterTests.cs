@@ -45,6 +45,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Program_StartsAndEndsCleanlyWithExitAfterCommand()
+        {
+            var startInfo = new System.Diagnostics.ProcessStartInfo("mono", "EStartCenter.exe -sp home://juc/main/home.html -et")
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+                WorkingDirectory = System.IO.Path.Combine(TestSupport.RepoRoot, "002_ESTARTCENTER", "bin", "Debug", "net48")
+            };
+            using (var process = System.Diagnostics.Process.Start(startInfo))
+            {
+                string errors = process.StandardError.ReadToEnd();
+                Assert.True(process.WaitForExit(20000));
+                Assert.Equal(0, process.ExitCode);
+                Assert.Equal("", errors);
+            }
+        }
+
+        [Fact]
         public void NoArguments_OpensOneHomeTabWithItsHeaderCollapsed()
         {
             using (Form1 form = CreateForm())
@@ -167,6 +185,12 @@ namespace Tests
         [Fact]
         public void SoftwareListPage_ListsTheControlFilesTargets()
         {
+            using (var emptyList = new SoftwareListView())
+            {
+                emptyList.LoadFromControlFile(); // 制御ファイルなし
+                Assert.Empty(((ListView)emptyList.Controls[0]).Items);
+            }
+
             TestSupport.UseControlFile(TestSupport.SampleControlXml());
             TestSupport.CreateSampleAppFile("app.txt");
             using (Form1 form = CreateForm())

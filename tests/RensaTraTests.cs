@@ -168,39 +168,42 @@ namespace Tests
         [Fact]
         public void TrayMenu_OpensTheInformationWindow_AndEndsTheProgram()
         {
+            // WinForms の状態（Mono の X11 ドライバ）が他のテストのフォームと混ざらないよう、別の AppDomain で動かす
+            AppDomain domain = AppDomain.CreateDomain("RensaTra", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var thread = new Thread(() => domain.DoCallBack(RunTrayMenu)) { IsBackground = true };
+                thread.Start();
+                Assert.True(thread.Join(10000), "the message loop did not end");
+                Assert.Equal(true, domain.GetData("infoShown"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void RunTrayMenu()
+        {
             Type program = Assembly.Load("RensaTra").GetType("RensaTra.Program");
             Func<string, FieldInfo> field = name => program.GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
-            bool infoShown = false;
-            bool ended = false;
+            var infoForm = (Form)Activator.CreateInstance(program.Assembly.GetType("RensaTra.Info.InfoForm"), true);
+            field("infoDialog").SetValue(null, infoForm);
+            program.GetMethod("ShowNotifyIcon", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            ToolStripItemCollection items = ((NotifyIcon)field("notifyIcon").GetValue(null)).ContextMenuStrip.Items;
 
-            // テスト中の他のフォームのメッセージを処理しないよう、専用のスレッドでメッセージループを回す
-            var thread = new Thread(() =>
+            EventHandler onIdle = null;
+            onIdle = (sender, e) =>
             {
-                var infoForm = (Form)Activator.CreateInstance(program.Assembly.GetType("RensaTra.Info.InfoForm"), true);
-                field("infoDialog").SetValue(null, infoForm);
-                program.GetMethod("ShowNotifyIcon", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-                ToolStripItemCollection items = ((NotifyIcon)field("notifyIcon").GetValue(null)).ContextMenuStrip.Items;
-
-                var timer = new System.Windows.Forms.Timer { Interval = 100 };
-                timer.Tick += (sender, e) =>
-                {
-                    timer.Stop();
-                    items[0].PerformClick();
-                    infoShown = infoForm.Visible;
-                    infoForm.Controls.OfType<Button>().Single().PerformClick();
-                    infoShown &= !infoForm.Visible;
-                    items[1].PerformClick();
-                };
-                timer.Start();
-                Application.Run((ApplicationContext)Activator.CreateInstance(program.Assembly.GetType("RensaTra.MainApp"), true));
-                ended = true;
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-
-            Assert.True(thread.Join(10000));
-            Assert.True(infoShown);
-            Assert.True(ended);
+                Application.Idle -= onIdle;
+                items[0].PerformClick();
+                bool shown = infoForm.Visible;
+                infoForm.Controls.OfType<Button>().Single().PerformClick();
+                AppDomain.CurrentDomain.SetData("infoShown", shown && !infoForm.Visible);
+                items[1].PerformClick();
+            };
+            Application.Idle += onIdle;
+            Application.Run((ApplicationContext)Activator.CreateInstance(program.Assembly.GetType("RensaTra.MainApp"), true));
         }
     }
 }

@@ -108,7 +108,7 @@ namespace Tests
             _process = Process.Start(startInfo);
             _process.BeginErrorReadLine();
             _process.BeginOutputReadLine();
-            for (int i = 0; i < 100; i++)
+            for (int i = 0; i < 100 && !_process.HasExited; i++)
             {
                 try
                 {
@@ -123,12 +123,15 @@ namespace Tests
                 }
             }
             Dispose();
-            throw new InvalidOperationException("download server did not start");
+            throw new InvalidOperationException("download server did not start (is port 80 free?)");
         }
 
         public void Dispose()
         {
-            _process.Kill();
+            if (!_process.HasExited)
+            {
+                _process.Kill();
+            }
             _process.WaitForExit();
         }
     }

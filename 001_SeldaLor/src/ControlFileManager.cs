@@ -45,9 +45,10 @@ namespace SeldaLor
             string tempPath = Path.GetTempFileName();
             try
             {
+                // 呼び出し元の同期コンテキスト（UIスレッド）に依存しないよう、スレッドプールでダウンロードする
                 using (var client = new WebClient())
                 {
-                    await client.DownloadFileTaskAsync(ControlFileUrl, tempPath);
+                    await Task.Run(() => client.DownloadFile(ControlFileUrl, tempPath)).ConfigureAwait(false);
                 }
 
                 // XMLとして読めるものだけを保存する
