@@ -172,9 +172,22 @@ namespace Tests
             AppDomain domain = AppDomain.CreateDomain("RensaTra", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                var thread = new Thread(() => domain.DoCallBack(RunTrayMenu)) { IsBackground = true };
+                Exception error = null;
+                var thread = new Thread(() =>
+                {
+                    try
+                    {
+                        domain.DoCallBack(RunTrayMenu);
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                });
+                thread.IsBackground = true;
                 thread.Start();
                 Assert.True(thread.Join(10000), "the message loop did not end");
+                Assert.Null(error);
                 Assert.Equal(true, domain.GetData("infoShown"));
             }
             finally
