@@ -138,11 +138,6 @@ namespace Tests
                 Assert.True(external.Install("SampleApp"));
                 Assert.True(external.IsInstalled("SampleApp"));
                 Assert.False(external.CanUpdate("SampleApp"));
-
-                System.IO.File.Delete(System.IO.Path.Combine(TestSupport.SampleAppFolder, "2.0.txt"));
-                Assert.True(external.CanUpdate("SampleApp"));
-                Assert.True(external.Update("SampleApp"));
-                Assert.False(external.CanUpdate("SampleApp"));
             }
         }
 

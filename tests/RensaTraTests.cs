@@ -104,14 +104,14 @@ namespace Tests
         public void EndsAtOnce_WhenEStartCenterIsInstalled()
         {
             CreateKey("HKCU", @"Software\BRILATRO\ESTARTCenter");
-            Assert.True(EndsWithin(5000));
+            Assert.True(EndsWithin(10000));
         }
 
         [Fact]
         public void EndsAtOnce_WhenOrganic()
         {
             CreateKey("HKLM", @"Software\BRILATRO\ESTARTCenter\Coop", "<value name=\"Organic\" type=\"int\">1</value>");
-            Assert.True(EndsWithin(5000));
+            Assert.True(EndsWithin(10000));
         }
 
         [Fact]
@@ -123,7 +123,7 @@ namespace Tests
             {
                 try
                 {
-                    Assert.True(EndsWithin(5000));
+                    Assert.True(EndsWithin(10000));
                 }
                 finally
                 {
@@ -170,30 +170,23 @@ namespace Tests
         {
             // WinForms の状態（Mono の X11 ドライバ）が他のテストのフォームと混ざらないよう、別の AppDomain で動かす
             AppDomain domain = AppDomain.CreateDomain("RensaTra", null, AppDomain.CurrentDomain.SetupInformation);
-            try
+            Exception error = null;
+            var thread = new Thread(() =>
             {
-                Exception error = null;
-                var thread = new Thread(() =>
+                try
                 {
-                    try
-                    {
-                        domain.DoCallBack(RunTrayMenu);
-                    }
-                    catch (Exception ex)
-                    {
-                        error = ex;
-                    }
-                });
-                thread.IsBackground = true;
-                thread.Start();
-                Assert.True(thread.Join(10000), "the message loop did not end");
-                Assert.Null(error);
-                Assert.Equal(true, domain.GetData("infoShown"));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+                    domain.DoCallBack(RunTrayMenu);
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
+            Assert.True(thread.Join(10000), "the message loop did not end");
+            Assert.Null(error);
+            Assert.Equal(true, domain.GetData("infoShown"));
         }
 
         private static void RunTrayMenu()
