@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Threading;
 using System.Xml;
 using Microsoft.Win32;
@@ -77,6 +80,11 @@ namespace Tests
                 @"<Param name='Key'>HKCU\Software\BRILATRO\Test</Param><Param name='Value'>Flag</Param>"))));
             Assert.True(ConditionEvaluator.EvaluateConditions(Conditions(Legacy("RegNotExists",
                 @"<Param name='Key'>HKCU\Software\BRILATRO\Test</Param><Param name='Value'>Other</Param>"))));
+            Assert.True(ConditionEvaluator.EvaluateConditions(Conditions(Legacy("RegExists",
+                @"<Param name='Key'>%HKCU%\Software\BRILATRO\Test</Param>"))));
+            // 上限の OS バージョンは主・副番号で比べる（ビルド番号があっても同じ 主.副 なら上限内）
+            Version os = Environment.OSVersion.Version;
+            Assert.True(ConditionEvaluator.EvaluateConditions(Conditions(Legacy("WinVersionMax", "<Param>" + os.Major + "." + os.Minor + "</Param>"))));
             // ProcName は大文字小文字を区別し、未知の名前や Params のない条件は満たされない
             Assert.False(ConditionEvaluator.EvaluateConditions(Conditions(Legacy("fileexists", file))));
             Assert.False(ConditionEvaluator.EvaluateConditions(Conditions("<Condition><ProcName>FileNotExists</ProcName></Condition>")));
@@ -100,6 +108,25 @@ namespace Tests
             Assert.False(ConditionEvaluator.EvaluateConditions(Conditions("<Condition type='file'>" + path + "</Condition>")));
             Assert.True(ConditionEvaluator.EvaluateConditions(Conditions("<Condition type='file' operation='notexists'>" + path + "</Condition>")));
             Assert.True(ConditionEvaluator.EvaluateConditions(Conditions("<Condition type='nosuchtype'/>")));
+        }
+
+        [Fact]
+        public void EvaluateConditions_VersionForm_ReadsTheNumbersOfAFileVersionFollowedByText()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("Versioned"), AssemblyBuilderAccess.Save, folder);
+            builder.SetCustomAttribute(new CustomAttributeBuilder(typeof(AssemblyFileVersionAttribute).GetConstructor(new[] { typeof(string) }),
+                new object[] { "1.2.3.4 (test.build)" }));
+            builder.DefineDynamicModule("Versioned.dll", "Versioned.dll");
+            builder.DefineVersionInfoResource();
+            Directory.CreateDirectory(folder);
+            builder.Save("Versioned.dll");
+            Func<string, bool> version = operation => ConditionEvaluator.EvaluateConditions(Conditions(
+                "<Condition type='version' operation='" + operation + "'><FilePath>" + Path.Combine(folder, "Versioned.dll") +
+                "</FilePath><Version>1.2.3.4</Version></Condition>"));
+
+            Assert.True(version("equals"));
+            Assert.False(version("greater"));
         }
 
         [Fact]

@@ -184,10 +184,10 @@ namespace SeldaLor
                 var minor = parts.Length > 1 ? int.Parse(parts[1]) : 0;
                 var maxVersion = new Version(major, minor);
                 
-                // The limit has only two parts, while the reported OS version has a build number.
-                // For example, a limit of 10.0 is below 10.0.19041, so this check fails on every
-                // 10.0 build.
-                return Environment.OSVersion.Version <= maxVersion;
+                // The limit has only two parts, so only the major and minor parts of the reported
+                // OS version are compared. For example, 10.0.19041 is within a limit of 10.0.
+                var osVersion = Environment.OSVersion.Version;
+                return new Version(osVersion.Major, osVersion.Minor) <= maxVersion;
             }
             catch (Exception)
             {
@@ -500,8 +500,8 @@ namespace SeldaLor
             if (string.IsNullOrEmpty(keyPath)) return false;
 
             // %HKCU% and %HKLM% become full hive names followed by a backslash. "%HKCU%\Software"
-            // therefore becomes "HKEY_CURRENT_USER\\Software", and the resulting empty segment is
-            // kept in the subkey passed to OpenSubKey.
+            // therefore becomes "HKEY_CURRENT_USER\\Software", and the separators left at the
+            // start of the subkey are trimmed before it is passed to OpenSubKey.
             keyPath = keyPath.Replace("%HKCU%", "HKEY_CURRENT_USER\\").Replace("%HKLM%", "HKEY_LOCAL_MACHINE\\");
 
             // 解析 key 路径
@@ -509,7 +509,7 @@ namespace SeldaLor
             if (parts.Length < 2) return false;
             
             var rootKey = parts[0];
-            var subKey = parts[1];
+            var subKey = parts[1].TrimStart('\\');
 
             try
             {
@@ -693,9 +693,10 @@ namespace SeldaLor
             try
             {
                 var info = FileVersionInfo.GetVersionInfo(filePath);
-                // This uses the FileVersion string. A string that is missing or not purely dotted
-                // numbers throws, and the catch returns false.
-                var actualVersion = new Version(info.FileVersion);
+                // This uses the FileVersion string up to the first space, so text after the numbers,
+                // as in "10.0.19041.1 (WinBuild.160101.0800)", is dropped. A string that is missing
+                // or does not start with dotted numbers throws, and the catch returns false.
+                var actualVersion = new Version(info.FileVersion.Split(' ')[0]);
                 var expectedVer = new Version(expectedVersion);
 
                 switch (operation)
@@ -735,10 +736,11 @@ namespace SeldaLor
             var minVersionNode = condition.SelectSingleNode("MinVersion");
             var minVersion = minVersionNode?.InnerText;
 
-            // 简单支持 Windows 检查
-            if (!string.IsNullOrEmpty(osName) && osName.Equals("Windows", StringComparison.OrdinalIgnoreCase))
+            // 简单支持 Windows 检查（满足时继续检查版本）
+            if (!string.IsNullOrEmpty(osName) && osName.Equals("Windows", StringComparison.OrdinalIgnoreCase)
+                && Environment.OSVersion.Platform != PlatformID.Win32NT)
             {
-                return Environment.OSVersion.Platform == PlatformID.Win32NT;
+                return false;
             }
 
             // 检查版本
