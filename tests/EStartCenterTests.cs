@@ -63,6 +63,34 @@ namespace Tests
         }
 
         [Fact]
+        public void ExitAfterCommand_OpensNoPage()
+        {
+            using (Form1 form = CreateForm("-et"))
+            {
+                Assert.Equal(0, ((CloseableTabControl)TestSupport.GetField(form, "_tabControl")).TabCount);
+            }
+        }
+
+        [Fact]
+        public void RunOption_TakesNeitherANumberNorAnOptionAsTheVerb()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string script = System.IO.Path.Combine(folder, "run.sh");
+            string ran = System.IO.Path.Combine(folder, "ran.txt");
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.WriteAllText(script, "#!/bin/sh\nsleep 1\necho >> " + ran + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+
+            var commandLineParser = new CommandLineParser();
+            commandLineParser.Parse(new[] { "-rn", script, "0", "5000" });
+            Assert.True(System.IO.File.Exists(ran)); // タイムアウトまで終了を待った
+
+            commandLineParser = new CommandLineParser();
+            commandLineParser.Parse(new[] { "-rn", script, "/et" });
+            Assert.True(commandLineParser.ExitAfterCommand);
+        }
+
+        [Fact]
         public void NoArguments_OpensOneHomeTabWithItsHeaderCollapsed()
         {
             using (Form1 form = CreateForm())
@@ -200,23 +228,41 @@ namespace Tests
         }
 
         [Fact]
-        public void CloseableTabControl_ClosesTheSelectedTab_UnlessTabClosingCancels()
+        public void CloseableTabControl_ClosesTheSelectedTab_UnlessTabClosingCancels_NorByAStaleButton_NorTheLastTab()
         {
-            using (var tabs = new CloseableTabControl())
+            using (var form = new Form())
             {
-                tabs.TabPages.Add(new TabPage("1"));
-                tabs.TabPages.Add(new TabPage("2"));
+                var tabs = new CloseableTabControl { Dock = DockStyle.Fill };
+                form.Controls.Add(tabs);
+                foreach (string text in new[] { "1", "2", "3" })
+                {
+                    tabs.TabPages.Add(new TabPage(text));
+                }
                 bool cancel = true;
                 tabs.TabClosing += (sender, e) => e.Cancel = cancel;
-                typeof(CloseableTabControl).GetField("_closeButtonRect", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(tabs, new System.Drawing.Rectangle(0, 0, 16, 16));
                 MethodInfo onMouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
-                var click = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+                Func<object[]> atButton = () =>
+                {
+                    var button = (System.Drawing.Rectangle)TestSupport.GetField(tabs, "_closeButtonRect");
+                    return new object[] { new MouseEventArgs(MouseButtons.Left, 1, button.X + 8, button.Y + 8, 0) };
+                };
+                form.Show();
+                tabs.SelectedIndex = 2;
+                Application.DoEvents(); // 選択中のタブ 3 に閉じるボタンを描画する
+                object[] click = atButton();
 
-                onMouseDown.Invoke(tabs, new object[] { click });
-                Assert.Equal(2, tabs.TabCount);
+                onMouseDown.Invoke(tabs, click);
+                Assert.Equal(3, tabs.TabCount);
                 cancel = false;
-                onMouseDown.Invoke(tabs, new object[] { click });
+                onMouseDown.Invoke(tabs, click);
+                onMouseDown.Invoke(tabs, click); // 再描画の前: 閉じたタブのボタンの跡
+                Assert.Equal(new[] { "1", "2" }, tabs.TabPages.Cast<TabPage>().Select(tab => tab.Text));
+
+                tabs.SelectedIndex = 0;
+                Application.DoEvents();
+                tabs.TabPages.RemoveAt(1);
+                Application.DoEvents();
+                onMouseDown.Invoke(tabs, atButton());
                 Assert.Equal(1, tabs.TabCount);
             }
         }

@@ -85,6 +85,7 @@ namespace E_START_CENTER
                     };
                     
                     e.Graphics.DrawString(tabText, this.Font, textBrush, textRect, format);
+                    format.Dispose();
                 }
 
                 // 閉じるボタン（X）を描画
@@ -142,7 +143,9 @@ namespace E_START_CENTER
                 if (e.Button == MouseButtons.Left)
                 {
                     // 閉じるボタンがクリックされたかチェック
-                    if (_closeButtonRect.Contains(e.Location))
+                    // （最後のタブは閉じられない。ボタンの領域は選択中のタブに描画したものだけが有効）
+                    if (TabPages.Count > 1 && GetTabRect(SelectedIndex).Contains(_closeButtonRect)
+                        && _closeButtonRect.Contains(e.Location))
                     {
                         int tabIndex = SelectedIndex;
                         if (tabIndex >= 0)

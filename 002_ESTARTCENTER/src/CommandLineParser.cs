@@ -174,8 +174,9 @@ namespace E_START_CENTER
                 string verb = "open"; // デフォルト
                 int timeout = -1; // デフォルトはタイムアウトなし
                 
-                // オプション引数がある場合
-                if (index + 2 < args.Length && !args[index + 2].StartsWith("-"))
+                // オプション引数がある場合（オプションや数値は動詞ではない）
+                if (index + 2 < args.Length && !args[index + 2].StartsWith("-") && !args[index + 2].StartsWith("/")
+                    && !int.TryParse(args[index + 2], out _))
                 {
                     verb = args[index + 2]; // 動詞
                     index++; // 次の引数をスキップ
@@ -208,6 +209,7 @@ namespace E_START_CENTER
                 {
                     process.WaitForExit(timeout);
                 }
+                process?.Dispose();
                 
                 index++; // 次の引数をスキップ
             }

@@ -76,6 +76,8 @@ namespace E_START_CENTER
             this.Visible = true;
             
             HandleCommandLine();
+            // 終了オプションの場合は初期ページを表示せずに終了する
+            if (_commandLineParser?.ExitAfterCommand == true) return;
             ShowInitialPage();
         }
 
