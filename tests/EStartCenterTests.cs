@@ -53,6 +53,10 @@ namespace Tests
                 RedirectStandardError = true,
                 WorkingDirectory = System.IO.Path.Combine(TestSupport.RepoRoot, "002_ESTARTCENTER", "bin", "Debug", "net48")
             };
+            // 専用のレジストリ: このプロセスが遅れて書き出すレジストリのファイルを読み途中にしない
+            string home = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            startInfo.EnvironmentVariables["HOME"] = home;
+            startInfo.EnvironmentVariables["MONO_REGISTRY_PATH"] = System.IO.Path.Combine(home, "machine");
             using (var process = System.Diagnostics.Process.Start(startInfo))
             {
                 string errors = process.StandardError.ReadToEnd();
