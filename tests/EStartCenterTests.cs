@@ -53,25 +53,25 @@ namespace Tests
                 RedirectStandardError = true,
                 WorkingDirectory = System.IO.Path.Combine(TestSupport.RepoRoot, "002_ESTARTCENTER", "bin", "Debug", "net48")
             };
-            // 専用のレジストリ: このプロセスが遅れて書き出すレジストリのファイルを読み途中にしない
-            string home = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            startInfo.EnvironmentVariables["HOME"] = home;
-            startInfo.EnvironmentVariables["MONO_REGISTRY_PATH"] = System.IO.Path.Combine(home, "machine");
             using (var process = System.Diagnostics.Process.Start(startInfo))
             {
                 string errors = process.StandardError.ReadToEnd();
                 Assert.True(process.WaitForExit(20000));
                 Assert.Equal(0, process.ExitCode);
-                Assert.Equal("", errors);
+                // Mono の WinForms は XSetLocaleModifiers の戻り値（ポインタ）を bool として受け取るため、
+                // ポインタの値によってはこの警告を出す（何も失敗していない）
+                Assert.Equal("", errors.Replace("Could not set X locale modifiers\n", ""));
             }
         }
 
         [Fact]
-        public void ExitAfterCommand_OpensNoPage()
+        public void ExitAfterCommand_OpensNoPage_AndStartsNoUpdateRoutine()
         {
             using (Form1 form = CreateForm("-et"))
             {
                 Assert.Equal(0, ((CloseableTabControl)TestSupport.GetField(form, "_tabControl")).TabCount);
+                Assert.False(System.Threading.SpinWait.SpinUntil(() =>
+                    RegistryHelper.GetLongValue(SeldaLor.Constants.REG_KEY_CONTROL, SeldaLor.Constants.REG_VAL_LAST_ROUTINE, 0) > 0, 1000));
             }
         }
 

@@ -86,8 +86,8 @@ namespace E_START_CENTER
             // SeldaLor starts only after the window has first been shown. Its events are tied to
             // this form.
             base.OnShown(e);
-            // コンストラクタではなく Shown で初期化し、不要な描画時の影響を避ける
-            InitializeSeldaLor();
+            // コンストラクタではなく Shown で初期化し、不要な描画時の影響を避ける（終了オプションの場合は開始しない）
+            if (_commandLineParser?.ExitAfterCommand != true) InitializeSeldaLor();
         }
 
         /// <summary>
