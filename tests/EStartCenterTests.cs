@@ -51,7 +51,7 @@ namespace Tests
             {
                 UseShellExecute = false,
                 RedirectStandardError = true,
-                WorkingDirectory = System.IO.Path.Combine(TestSupport.RepoRoot, "002_ESTARTCENTER", "bin", "Debug", "net48")
+                WorkingDirectory = System.IO.Path.Combine(TestSupport.RepoRoot, "EStartCenter", "bin", "Debug", "net48")
             };
             using (var process = System.Diagnostics.Process.Start(startInfo))
             {

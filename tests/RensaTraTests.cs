@@ -23,7 +23,7 @@ namespace Tests
             Directory.CreateDirectory(_appFolder);
             foreach (string name in new[] { "RensaTra.exe", "System.Management.dll", "libuser32.so" })
             {
-                File.Copy(Path.Combine(TestSupport.RepoRoot, "004_RensaTra", "bin", "Debug", "net48", name), Path.Combine(_appFolder, name));
+                File.Copy(Path.Combine(TestSupport.RepoRoot, "RensaTra", "bin", "Debug", "net48", name), Path.Combine(_appFolder, name));
             }
         }
 
