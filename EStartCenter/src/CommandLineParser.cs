@@ -182,7 +182,7 @@ namespace E_START_CENTER
                     index++; // 次の引数をスキップ
                 }
                 
-                if (index + 2 < args.Length && int.TryParse(args[index + 2], out int centerDisplayedParam))
+                if (index + 2 < args.Length && int.TryParse(args[index + 2], out _))
                 {
                     // この値は使用されない
                     index++; // 次の引数をスキップ

@@ -10,8 +10,6 @@ using System.Collections.Generic;
 using SeldaLor;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;
-using System.Security.Cryptography;
-using System.Runtime.Remoting.Messaging;
 
 namespace E_START_CENTER
 {
@@ -113,7 +111,7 @@ namespace E_START_CENTER
                     this.Icon = new Icon(iconPath);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // アイコン設定に失敗してもアプリケーションは継続
             }
@@ -163,7 +161,7 @@ namespace E_START_CENTER
                 // ECCoreの更新チェックを開始
                 seldalorController.StartUpdateRoutine();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -226,7 +224,7 @@ namespace E_START_CENTER
                     ShowDefaultPage();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Any failure while handling the showpage argument falls back to the home page.
                 ShowDefaultPage();
@@ -270,7 +268,7 @@ namespace E_START_CENTER
                     ShowDefaultPage();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Failures here, including a failed browser launch, also fall back to the home
                 // page.
@@ -308,7 +306,7 @@ namespace E_START_CENTER
                 _tabControl.ItemSize = new Size(0, 1);
                 _tabControl.SizeMode = TabSizeMode.Fixed;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // エラー時は設定ページを表示
                 ShowSettingsPage();
@@ -375,7 +373,7 @@ namespace E_START_CENTER
                     this.Invoke(new Action(() => { this.Opacity = 1.0; this.Visible = true; this.Activate(); }));
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -399,7 +397,7 @@ namespace E_START_CENTER
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -680,10 +678,9 @@ namespace E_START_CENTER
             try
             {
                 var installController = new SeldaLor.InstallController();
-                bool result = installController.InstallAsSystem(targetId);
-                return result;
+                return installController.InstallAsSystem(targetId);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // An exception is reported the same way as an unsuccessful install.
                 return false;
@@ -713,14 +710,13 @@ namespace E_START_CENTER
         {
             if (_isDragging)
             {
-                Point currentScreenPosition = e.Location;
                 // e.Location is in client coordinates. The form moves with the cursor, so the
                 // pressed point stays at _dragStartPoint and the difference is the distance still
                 // to move. Pressing at (100, 20) and moving to (105, 18) shifts the form by (+5,
                 // -2).
                 Point deltaMove = new Point(
-                    currentScreenPosition.X - _dragStartPoint.X,
-                    currentScreenPosition.Y - _dragStartPoint.Y
+                    e.X - _dragStartPoint.X,
+                    e.Y - _dragStartPoint.Y
                 );
                 
                 Point newLocation = new Point(
@@ -769,7 +765,7 @@ namespace E_START_CENTER
                 // if by its title bar, until the button is released.
                 SendMessage(this.Handle, WM_NCLBUTTONDOWN, HTCAPTION, 0);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // ドラッグエラーは無視して続行
             }
