@@ -1,5 +1,4 @@
 using System;
-using SeldaLor;
 
 namespace SeldaLor
 {
