@@ -278,13 +278,13 @@ namespace E_START_CENTER
                     // ローカルファイルの場合、file:// スキームに変換
                     if (!url.StartsWith("http://") && !url.StartsWith("https://") && !url.StartsWith("file://"))
                     {
-                        string exePath = System.IO.Path.Combine(
+                        string localFilePath = System.IO.Path.Combine(
                             System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath),
                             url);
                         
-                        if (System.IO.File.Exists(exePath))
+                        if (System.IO.File.Exists(localFilePath))
                         {
-                            url = new Uri(exePath).AbsoluteUri;
+                            url = new Uri(localFilePath).AbsoluteUri;
                             System.Diagnostics.Debug.WriteLine($"ExtendedWebView2.NavigateAsync: ローカルファイル=[{url}]");
                         }
                     }
